@@ -2,9 +2,15 @@
 // drawing to PDF (with PDFsharp), SVG and bitmaps (with System.Drawing). A .dwg is kept as DXF text.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using WW.Cad.Drawing;
 using WW.Cad.Model;
 using WW.Cad.Model.Entities;
 using WW.Cad.Model.Objects;
@@ -90,5 +96,73 @@ namespace WW.Cad.IO {
 
     public static class DwgWriter {
         public static void Write( string path, DxfModel model ) => DxfWriter.Write( path, model );
+    }
+
+    public class PdfExporter {
+        private readonly Stream stream;
+        private readonly PdfDocument document = new PdfDocument();
+
+        public PdfExporter( Stream stream ) {
+            this.stream = stream;
+        }
+
+        public void DrawPage( DxfModel model, GraphicsConfig config, Matrix4D transform, PaperSize paperSize ) {
+            DrawPage( model, config, transform, 1, model.Layouts[0], null, paperSize );
+        }
+
+        /// <summary>
+        /// Draws the layout's own entities on a new page, the transform giving points with Y up;
+        /// scaling and viewports are not used.
+        /// </summary>
+        public void DrawPage( DxfModel model, GraphicsConfig config, Matrix4D transform, double scaling, DxfLayout layout, object viewports, PaperSize paperSize ) {
+            PdfPage page = document.AddPage();
+            page.Width = XUnit.FromPoint( paperSize.Width * 0.72 );
+            page.Height = XUnit.FromPoint( paperSize.Height * 0.72 );
+            using (XGraphics graphics = XGraphics.FromPdfPage( page )) {
+                graphics.DrawRectangle( new XSolidBrush( XColor.FromArgb( config.BackColor.ToArgb() ) ), 0, 0, page.Width.Point, page.Height.Point );
+                foreach (Point3D[] outline in layout.GetOutlines( transform )) {
+                    graphics.DrawLines( new XPen( XColor.FromArgb( config.ForeColor.ToArgb() ) ), outline.Select( p => new XPoint( p.X, page.Height.Point - p.Y ) ).ToArray() );
+                }
+            }
+        }
+
+        public void EndDocument() {
+            document.Save( stream, false );
+        }
+    }
+
+    public class SvgExporter {
+        private readonly Stream stream;
+        private readonly PaperSize paperSize;
+
+        public SvgExporter( Stream stream, PaperSize paperSize ) {
+            this.stream = stream;
+            this.paperSize = paperSize;
+        }
+
+        public float LineWidth { get; set; } = 1;
+        public bool WriteBackgroundRectangle { get; set; } = true;
+        public bool ExportCadLayersAsSvgGroups { get; set; } = true;
+
+        /// <summary>
+        /// Writes the model space on one SVG of the paper's size in tenths of a millimetre; all of it is
+        /// on layer 0, as the stand-in keeps no layers.
+        /// </summary>
+        public void Draw( DxfModel model, GraphicsConfig config, Matrix4D transform ) {
+            var writer = new StreamWriter( stream );
+            writer.WriteLine( Format( "<svg xmlns='http://www.w3.org/2000/svg' width='{0}mm' height='{1}mm' viewBox='0 0 {2} {3}'>",
+                                      paperSize.Width * 0.254, paperSize.Height * 0.254, paperSize.Width * 2.54, paperSize.Height * 2.54 ) );
+            if (WriteBackgroundRectangle) {
+                writer.WriteLine( "<rect width='100%' height='100%' fill='{0}'/>", ColorTranslator.ToHtml( config.BackColor ) );
+            }
+            writer.WriteLine( Format( "<g{0} fill='none' stroke='{1}' stroke-width='{2}'>", ExportCadLayersAsSvgGroups ? " id='0'" : "", ColorTranslator.ToHtml( config.ForeColor ), LineWidth ) );
+            foreach (Point3D[] outline in model.Layouts[0].GetOutlines( transform )) {
+                writer.WriteLine( "<polyline points='{0}'/>", string.Join( " ", outline.Select( p => Format( "{0},{1}", p.X, p.Y ) ) ) );
+            }
+            writer.WriteLine( "</g></svg>" );
+            writer.Flush();
+        }
+
+        private static string Format( string format, params object[] args ) => string.Format( CultureInfo.InvariantCulture, format, args );
     }
 }

@@ -17,4 +17,25 @@ namespace WW.Cad.Model {
 
         public DxfLayout ActiveLayout { get; set; }
     }
+
+    public static class DxfUtil {
+        public static Matrix4D GetScaleTransform( Point3D from1, Point3D from2, Point3D fromFixed, Point3D to1, Point3D to2, Point3D toFixed ) {
+            double scaling;
+            return GetScaleTransform( from1, from2, fromFixed, to1, to2, toFixed, out scaling );
+        }
+
+        /// <summary>
+        /// Maps the box from1-from2 into the box to1-to2 with one uniform scale, each axis keeping the
+        /// direction of to2 - to1 against from2 - from1, and fromFixed landing on toFixed.
+        /// </summary>
+        public static Matrix4D GetScaleTransform( Point3D from1, Point3D from2, Point3D fromFixed, Point3D to1, Point3D to2, Point3D toFixed, out double scaling ) {
+            scaling = System.Math.Min( Ratio( from1.X, from2.X, to1.X, to2.X ), Ratio( from1.Y, from2.Y, to1.Y, to2.Y ) );
+            var scale = new Vector3D( scaling * System.Math.Sign( (from2.X - from1.X) * (to2.X - to1.X) ),
+                                      scaling * System.Math.Sign( (from2.Y - from1.Y) * (to2.Y - to1.Y) ), scaling );
+            return new Matrix4D( scale, new Vector3D( toFixed.X - scale.X * fromFixed.X, toFixed.Y - scale.Y * fromFixed.Y, toFixed.Z - scale.Z * fromFixed.Z ) );
+        }
+
+        private static double Ratio( double from1, double from2, double to1, double to2 ) =>
+            from1 == from2 ? double.PositiveInfinity : System.Math.Abs( (to2 - to1) / (from2 - from1) );
+    }
 }

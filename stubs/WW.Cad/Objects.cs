@@ -16,5 +16,11 @@ namespace WW.Cad.Model.Objects {
         /// The layout's own entities; those of the Model layout are the model space.
         /// </summary>
         public List<DxfEntity> Entities { get; } = new List<DxfEntity>();
+
+        /// <summary>
+        /// The entities' outlines of two points or more, through the transform.
+        /// </summary>
+        internal List<Point3D[]> GetOutlines( Matrix4D transform ) =>
+            Entities.Select( e => e.GetOutline().Select( transform.Transform ).ToArray() ).Where( o => o.Length > 1 ).ToList();
     }
 }
