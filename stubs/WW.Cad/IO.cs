@@ -165,4 +165,42 @@ namespace WW.Cad.IO {
 
         private static string Format( string format, params object[] args ) => string.Format( CultureInfo.InvariantCulture, format, args );
     }
+
+    public static class ImageExporter {
+        public static Bitmap CreateAutoSizedBitmap( DxfModel model, Matrix4D transform, GraphicsConfig config, Size size ) =>
+            CreateAutoSizedBitmap( model, model.Layouts[0], null, transform, config, size );
+
+        /// <summary>
+        /// Draws the layout's own entities (viewports are not used) scaled to fill size on the limiting
+        /// axis, up in the drawing up in the image; with nothing to draw, a blank bitmap of that size.
+        /// </summary>
+        public static Bitmap CreateAutoSizedBitmap( DxfModel model, DxfLayout layout, object viewports, Matrix4D transform, GraphicsConfig config, Size size ) {
+            List<Point3D[]> outlines = layout.GetOutlines( transform );
+            var bounds = new Bounds3D();
+            foreach (Point3D point in outlines.SelectMany( o => o )) {
+                bounds.Update( point );
+            }
+            double width = bounds.Corner2.X - bounds.Corner1.X, height = bounds.Corner2.Y - bounds.Corner1.Y;
+            double scale = System.Math.Min( width > 0 ? (size.Width - 1) / width : double.MaxValue, height > 0 ? (size.Height - 1) / height : double.MaxValue );
+            var bitmap = outlines.Count == 0 ? new Bitmap( size.Width, size.Height ) : new Bitmap( (int)(width * scale) + 1, (int)(height * scale) + 1 );
+            using (Graphics graphics = Graphics.FromImage( bitmap )) {
+                graphics.Clear( config.BackColor );
+                foreach (Point3D[] outline in outlines) {
+                    graphics.DrawLines( new Pen( config.ForeColor ), outline.Select( p => new PointF( (float)((p.X - bounds.Corner1.X) * scale), (float)((bounds.Corner2.Y - p.Y) * scale) ) ).ToArray() );
+                }
+            }
+            return bitmap;
+        }
+
+        public static void EncodeImageToBmp( Bitmap bitmap, Stream stream ) => bitmap.Save( stream, ImageFormat.Bmp );
+
+        public static void EncodeImageToGif( Bitmap bitmap, Stream stream ) => bitmap.Save( stream, ImageFormat.Gif );
+
+        public static void EncodeImageToTiff( Bitmap bitmap, Stream stream ) => bitmap.Save( stream, ImageFormat.Tiff );
+
+        public static void EncodeImageToPng( Bitmap bitmap, Stream stream ) => bitmap.Save( stream, ImageFormat.Png );
+
+        public static void EncodeImage( Bitmap bitmap, Stream stream, string mimeType, EncoderParameters encoderParameters ) =>
+            bitmap.Save( stream, ImageCodecInfo.GetImageEncoders().First( c => c.MimeType == mimeType ), encoderParameters );
+    }
 }
