@@ -94,7 +94,7 @@ namespace CadLibConv {
         static void Main( string[] args ) {
             Options options = new Options();
 
-            if (!Parser.Default.ParseArguments( args, options )) {
+            if (Parser.Default.ParseArguments<Options>( args ).WithParsed( parsed => options = parsed ).Tag != ParserResultType.Parsed) {
                 Console.Error.WriteLine("Command line is invalid");
                 Environment.Exit(-1);
             }
