@@ -64,7 +64,7 @@ namespace CadLibConv.Tests {
             Run( Sample, "x.svg", "-f", "svg" );
             string svg = File.ReadAllText( Out( "x.svg" ) );
             Assert.Contains( "viewBox='0 0 2100.58 2969.26'", svg );
-            var points = Regex.Matches( svg, @"([\d.]+),([\d.]+)" ).Cast<Match>().Select( m => new[] { double.Parse( m.Groups[1].Value ), double.Parse( m.Groups[2].Value ) } ).ToList();
+            var points = Regex.Matches( svg, @"(-?[\d.]+),(-?[\d.]+)" ).Cast<Match>().Select( m => new[] { double.Parse( m.Groups[1].Value ), double.Parse( m.Groups[2].Value ) } ).ToList();
             Assert.All( points, p => Assert.True( p[0] >= 200 && p[0] <= 1900.59 && p[1] >= 200 && p[1] <= 2769.27 ) );
             Assert.Equal( 200, points.Min( p => p[1] ), 6 );
         }
