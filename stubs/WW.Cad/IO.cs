@@ -120,8 +120,9 @@ namespace WW.Cad.IO {
             page.Height = XUnit.FromPoint( paperSize.Height * 0.72 );
             using (XGraphics graphics = XGraphics.FromPdfPage( page )) {
                 graphics.DrawRectangle( new XSolidBrush( XColor.FromArgb( config.BackColor.ToArgb() ) ), 0, 0, page.Width.Point, page.Height.Point );
+                var pen = new XPen( XColor.FromArgb( config.ForeColor.ToArgb() ) );
                 foreach (Point3D[] outline in layout.GetOutlines( transform )) {
-                    graphics.DrawLines( new XPen( XColor.FromArgb( config.ForeColor.ToArgb() ) ), outline.Select( p => new XPoint( p.X, page.Height.Point - p.Y ) ).ToArray() );
+                    graphics.DrawLines( pen, outline.Select( p => new XPoint( p.X, page.Height.Point - p.Y ) ).ToArray() );
                 }
             }
         }
@@ -183,10 +184,11 @@ namespace WW.Cad.IO {
             double width = bounds.Corner2.X - bounds.Corner1.X, height = bounds.Corner2.Y - bounds.Corner1.Y;
             double scale = System.Math.Min( width > 0 ? (size.Width - 1) / width : double.MaxValue, height > 0 ? (size.Height - 1) / height : double.MaxValue );
             var bitmap = outlines.Count == 0 ? new Bitmap( size.Width, size.Height ) : new Bitmap( (int)(width * scale) + 1, (int)(height * scale) + 1 );
-            using (Graphics graphics = Graphics.FromImage( bitmap )) {
+            using (Graphics graphics = Graphics.FromImage( bitmap ))
+            using (var pen = new Pen( config.ForeColor )) {
                 graphics.Clear( config.BackColor );
                 foreach (Point3D[] outline in outlines) {
-                    graphics.DrawLines( new Pen( config.ForeColor ), outline.Select( p => new PointF( (float)((p.X - bounds.Corner1.X) * scale), (float)((bounds.Corner2.Y - p.Y) * scale) ) ).ToArray() );
+                    graphics.DrawLines( pen, outline.Select( p => new PointF( (float)((p.X - bounds.Corner1.X) * scale), (float)((bounds.Corner2.Y - p.Y) * scale) ) ).ToArray() );
                 }
             }
             return bitmap;
