@@ -133,7 +133,7 @@ namespace CadLibConv {
 
                         int i = 1;
 
-                        bool invertedModelScaling = false;
+                        bool useWholeModel = false;
 
                         foreach (DxfLayout layout in model.Layouts) {
                             Console.WriteLine( "Layout " + i++ + ": " + layout.Name );
@@ -148,7 +148,7 @@ namespace CadLibConv {
                             if (double.IsNaN( modelBounds.Center.X ) || double.IsInfinity( modelBounds.Center.X )) {
                                 boundCalculator.GetBounds( model );
                                 modelBounds = boundCalculator.Bounds;
-                                invertedModelScaling = true;
+                                useWholeModel = true;
                             }
 
                             double z = 0;
@@ -164,7 +164,7 @@ namespace CadLibConv {
                                                                               out z );
                             // The fallback page uses the whole model without a layout, so drawing
                             // further layouts would only repeat it.
-                            if (invertedModelScaling) {
+                            if (useWholeModel) {
                                 pdfExporter.DrawPage( model, GraphicsConfig.WhiteBackgroundCorrectForBackColor, scaleMatrix, paperSizeLetter );
                                 break;
                             }
@@ -251,9 +251,9 @@ namespace CadLibConv {
                     boundCalculator.GetBounds( model,layout );
 
                     var modelBounds = boundCalculator.Bounds;
-                    bool invertedModelScaling = false;
+                    bool useWholeModel = false;
                     if (double.IsNaN( modelBounds.Center.X ) || double.IsInfinity( modelBounds.Center.X )) {
-                        invertedModelScaling = true;
+                        useWholeModel = true;
                     }
 
                     var outputImageSize = new Size( options.Width, options.Height );
@@ -261,7 +261,7 @@ namespace CadLibConv {
 
                     // Without valid layout bounds the model is rendered without a layout,
                     // auto-sized to fit the requested pixel size.
-                    if (invertedModelScaling) {
+                    if (useWholeModel) {
                         bitmap = ImageExporter.CreateAutoSizedBitmap( model, Matrix4D.Identity, GraphicsConfig.AcadLikeWithWhiteBackground, outputImageSize );
                     } else {
                         bitmap = ImageExporter.CreateAutoSizedBitmap( model, model.ActiveLayout, null, Matrix4D.Identity, GraphicsConfig.AcadLikeWithWhiteBackground, outputImageSize );
@@ -305,7 +305,7 @@ namespace CadLibConv {
                         }
                         // The fallback image does not depend on the layout, so one file is enough;
                         // the list then holds only that name.
-                        if (invertedModelScaling) {
+                        if (useWholeModel) {
                             break;
                         }
                     }
