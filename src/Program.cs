@@ -294,7 +294,7 @@ namespace CadLibConv {
                                     // Quality is the only encoder parameter, so the array holds
                                     // exactly one entry.
                                     var argsList = new EncoderParameters( 1 );
-                                    argsList.Param[0] = new EncoderParameter( Encoder.Quality, (long)options.Quality );
+                                    argsList.Param[0] = new EncoderParameter( Encoder.Quality, options.Quality );
                                     ImageExporter.EncodeImage( bitmap, stream, "image/jpeg", argsList );
                                 }
                                 break;
